@@ -103,7 +103,7 @@ namespace FrogDMG
             {
                 FirstHit = gfDmgGiver.FirstHitTime;
             }
-            else if (gfDmgGiver.LastHitTime > LastHit)
+            if (gfDmgGiver.LastHitTime > LastHit)
             {
                 LastHit = gfDmgGiver.LastHitTime;
             }

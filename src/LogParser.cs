@@ -15,7 +15,7 @@ namespace FrogDMG
         public enum ParserType
         {
             NOTSET = -1,
-            EQ
+            EverQuest
         }
 
         private ParserType m_ptMyType = ParserType.NOTSET;
@@ -84,10 +84,10 @@ namespace FrogDMG
 
         public LogParser(ParserType theType)
         {
-            // NOTSET falls back to EQ, so a line parser always exists after construction.
+            // NOTSET falls back to EverQuest, so a line parser always exists after construction.
             if (theType == ParserType.NOTSET)
             {
-                m_ptMyType = ParserType.EQ;
+                m_ptMyType = ParserType.EverQuest;
             }
             else
             {
@@ -96,7 +96,7 @@ namespace FrogDMG
 
             switch (m_ptMyType)
             {
-                case ParserType.EQ:
+                case ParserType.EverQuest:
                     m_glpMyLineParser = new EQLineParser(this);
                     break;
             }

@@ -43,8 +43,16 @@ namespace FrogDMG
             // Sort column names must match the dataset schema exactly, including the "Firts"
             // spelling.
             encounterBindingSource.Sort = "FirtsHitDateTime";
-            fKEncounterParticipantsEQBindingSource.Sort = "ScaledDPS";
-            fkParticipantHitsParticipantEQBindingSource.Sort = "HitName";
+            try
+            {
+                // Mono's BindingSource finds no columns in a relation while the parent list is
+                // empty, and throws on these sorts.
+                fKEncounterParticipantsEQBindingSource.Sort = "ScaledDPS";
+                fkParticipantHitsParticipantEQBindingSource.Sort = "HitName";
+            }
+            catch (ArgumentException)
+            {
+            }
 
             m_ugClosedEncounters.DisplayLayout.Override.CellClickAction = Infragistics.Win.UltraWinGrid.CellClickAction.RowSelect;
 
