@@ -46,6 +46,21 @@ namespace Infragistics.Win.UltraWinGrid
         #endregion
 
         #region Properties
+        /// <summary>
+        /// A BindingSource is bound through its own data source and member: Mono's DataGrid shows
+        /// a relation's rows only when it navigates from the data source itself.
+        /// </summary>
+        public new object DataSource
+        {
+            get { return base.DataSource; }
+            set
+            {
+                BindingSource bs = value as BindingSource;
+
+                if (bs == null) base.DataSource = value;
+                else SetDataBinding(bs.DataSource, bs.DataMember);
+            }
+        }
         public UltraGridLayout DisplayLayout { get { return m_ulLayout; } }
         public RowsCollection Rows { get { return new RowsCollection(this); } }
         public GridSelection Selected { get { return new GridSelection(this); } }
@@ -75,8 +90,12 @@ namespace Infragistics.Win.UltraWinGrid
             if (!bCell || m_ulLayout.Override.CellClickAction != CellClickAction.RowSelect)
             {
                 base.OnMouseDown(e);
+                return;
             }
-            else if ((ModifierKeys & Keys.Control) != 0)
+            // The current row is the one whose relation links the DataGrid follows.
+            CurrentRowIndex = iRow;
+            GetManager().Position = iRow;
+            if ((ModifierKeys & Keys.Control) != 0)
             {
                 if (IsSelected(iRow)) UnSelect(iRow);
                 else Select(iRow);
@@ -89,7 +108,7 @@ namespace Infragistics.Win.UltraWinGrid
                 ResetSelection();
                 for (int i = Math.Min(m_iLastClickedRow, iRow); i <= Math.Max(m_iLastClickedRow, iRow); i++) Select(i);
             }
-            if (bCell && ClickCell != null) ClickCell(this, new ClickCellEventArgs());
+            if (ClickCell != null) ClickCell(this, new ClickCellEventArgs());
         }
         #endregion
     }
