@@ -37,13 +37,13 @@ namespace FrogDMG.Datasets
 
         #region Profile Options
         /// <summary>
-        /// The option's text, or "" when it was never set.
+        /// The option's text, or "" when it was never set or set to null.
         /// </summary>
         public string GetStringConfigOption(string sName)
         {
             DataRow dr = m_tOptions.Rows.Find(sName);
 
-            return (dr == null) ? "" : (string)dr["Value"];
+            return (dr == null) ? "" : Convert.ToString(dr["Value"]);
         }
 
         /// <summary>
