@@ -9,7 +9,6 @@ using FrogDMG.Datasets;
 using Infragistics.UltraChart.Core.Primitives;
 using Infragistics.Win.UltraWinChart;
 using Infragistics.Win.UltraWinGrid;
-using Microsoft.Win32;
 using Xunit;
 using static FrogDMG.Tests.TestSupport;
 
@@ -49,7 +48,7 @@ namespace FrogDMG.Tests
         [Fact]
         public void Program_Start_OpensTheMainWindow()
         {
-            Registry.LocalMachine.CreateSubKey("Software\\Cyvadex\\FrogDMG!").SetValue("LastProfilePath", "");
+            ForgetLastProfile();
             ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + new Uri(typeof(MainForm).Assembly.CodeBase).LocalPath + "\"");
             psi.UseShellExecute = false;
             psi.RedirectStandardError = true;

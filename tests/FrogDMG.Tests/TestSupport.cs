@@ -93,11 +93,19 @@ namespace FrogDMG.Tests
         }
 
         /// <summary>
+        /// Makes the next start of the window open no profile.
+        /// </summary>
+        public static void ForgetLastProfile()
+        {
+            Registry.LocalMachine.CreateSubKey("Software\\Cyvadex\\FrogDMG!").SetValue("LastProfilePath", "");
+        }
+
+        /// <summary>
         /// A shown main window that starts with no profile.
         /// </summary>
         public static MainForm NewMainForm()
         {
-            Registry.LocalMachine.CreateSubKey("Software\\Cyvadex\\FrogDMG!").SetValue("LastProfilePath", "");
+            ForgetLastProfile();
             MainForm mf = new MainForm();
             mf.Show();
             Application.DoEvents();
