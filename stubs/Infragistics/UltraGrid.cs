@@ -85,10 +85,13 @@ namespace Infragistics.Win.UltraWinGrid
             HitTestInfo hti = HitTest(e.X, e.Y);
             int iRow = hti.Row;
             // HitTest also reports the relation links under an expanded row as a cell.
-            bool bCell = e.Button == MouseButtons.Left && hti.Type == HitTestType.Cell && e.Y < GetCellBounds(iRow, hti.Column).Bottom;
+            bool bLeftCell = e.Button == MouseButtons.Left && hti.Type == HitTestType.Cell;
+            bool bCell = bLeftCell && e.Y < GetCellBounds(iRow, hti.Column).Bottom;
 
             if (!bCell || m_ulLayout.Override.CellClickAction != CellClickAction.RowSelect)
             {
+                // The DataGrid follows a link from the current row, so the link's row becomes current first.
+                if (bLeftCell && !bCell) GetManager().Position = iRow;
                 base.OnMouseDown(e);
                 return;
             }
