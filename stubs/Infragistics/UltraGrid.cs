@@ -33,6 +33,7 @@ namespace Infragistics.Win.UltraWinGrid
         #region Local Variables
         private UltraGridLayout m_ulLayout;
         private int m_iLastClickedRow = -1;
+        private List<CurrencyManager> m_lcmLinkedManagers = new List<CurrencyManager>();
         #endregion
 
         public event ClickCellEventHandler ClickCell;
@@ -42,6 +43,8 @@ namespace Infragistics.Win.UltraWinGrid
         {
             ReadOnly = true;
             m_ulLayout = new UltraGridLayout(this);
+            // Mono's DataGrid shows again the rows it kept when it left the list, so rows added since are missing.
+            BackButtonClick += delegate { GetManager().Refresh(); };
         }
         #endregion
 
@@ -91,7 +94,18 @@ namespace Infragistics.Win.UltraWinGrid
             if (!bCell || m_ulLayout.Override.CellClickAction != CellClickAction.RowSelect)
             {
                 // The DataGrid follows a link from the current row, so the link's row becomes current first.
-                if (bLeftCell && !bCell) GetManager().Position = iRow;
+                if (bLeftCell && !bCell)
+                {
+                    CurrencyManager cm = GetManager();
+
+                    // Hooked before the DataGrid makes the child's manager, so that it runs first.
+                    if (!m_lcmLinkedManagers.Contains(cm))
+                    {
+                        m_lcmLinkedManagers.Add(cm);
+                        cm.PositionChanged += OnLinkedManager_PositionChanged;
+                    }
+                    cm.Position = iRow;
+                }
                 base.OnMouseDown(e);
                 return;
             }
@@ -112,6 +126,17 @@ namespace Infragistics.Win.UltraWinGrid
                 for (int i = Math.Min(m_iLastClickedRow, iRow); i <= Math.Max(m_iLastClickedRow, iRow); i++) Select(i);
             }
             if (ClickCell != null) ClickCell(this, new ClickCellEventArgs());
+        }
+
+        /// <summary>
+        /// Mono's CurrencyManager tells of a new list while its position is still -1, and the
+        /// manager of a child list then reads a current row that is not there: row 0 becomes current.
+        /// </summary>
+        private void OnLinkedManager_PositionChanged(object sender, EventArgs e)
+        {
+            CurrencyManager cm = (CurrencyManager)sender;
+
+            if (cm.Position == -1 && cm.Count > 0) cm.Position = 0;
         }
         #endregion
     }
