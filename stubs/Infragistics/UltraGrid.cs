@@ -109,9 +109,8 @@ namespace Infragistics.Win.UltraWinGrid
                 base.OnMouseDown(e);
                 return;
             }
-            // The current row is the one whose relation links the DataGrid follows.
+            // The clicked row becomes current; a relation link makes its own row current before it is followed.
             CurrentRowIndex = iRow;
-            GetManager().Position = iRow;
             if ((ModifierKeys & Keys.Control) != 0)
             {
                 if (IsSelected(iRow)) UnSelect(iRow);
