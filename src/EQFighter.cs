@@ -45,6 +45,7 @@ namespace FrogDMG
 			// Normal Hit
 			// --------------------------------
 			this.DamageGiven += gfDmgGiver.DamageGiven;
+			this.DamageReceived += gfDmgGiver.DamageReceived;
 			if (this.FirstHitTime.Year < 1999)
 			{
 				this.FirstHitTime = gfDmgGiver.FirstHitTime;
@@ -73,7 +74,7 @@ namespace FrogDMG
 		{
 			if (m_mapDamageGivenByType == null)
 			{
-				// The map is created on first use, so ClearHitStats before any hit finds it null.
+				// The map is created on first use; before it, ClearHitStats has nothing to clear.
 				m_mapDamageGivenByType = new Hashtable(31, 0.7f);
 			}
 			if(m_mapDamageGivenByType.Contains(LastHitName))
@@ -93,7 +94,10 @@ namespace FrogDMG
 		/// </summary>
 		public void ClearHitStats()
 		{
-			m_mapDamageGivenByType.Clear();
+			if (m_mapDamageGivenByType != null)
+			{
+				m_mapDamageGivenByType.Clear();
+			}
 		}
 		#endregion
 		#endregion

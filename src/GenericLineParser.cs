@@ -446,9 +446,11 @@ namespace FrogDMG
                             }
                         }
                     }
-                    // With no open fights this subtracts MaxValue from MinValue, which throws; the
-                    // catch keeps the previous fight time.
-                    nTotalFightTime = (uint)(dtMaxTime - dtMinTime).TotalSeconds;
+                    // With no open fights there is no span, and the previous fight time is kept.
+                    if (dtMinTime <= dtMaxTime)
+                    {
+                        nTotalFightTime = (uint)(dtMaxTime - dtMinTime).TotalSeconds;
+                    }
                 }
                 catch (Exception)
                 {

@@ -118,9 +118,8 @@ namespace FrogDMG
             {
                 return false;
             }
-            // A thread that is sleeping between reads reports WaitSleepJoin, not Running, so this
-            // check only catches it while it is actively reading.
-            if (m_thLogReader.ThreadState == ThreadState.Running)
+            // A started reader is alive both while it reads and while it sleeps between reads.
+            if (m_thLogReader.IsAlive)
             {
                 //already working
                 return true;
@@ -223,10 +222,9 @@ namespace FrogDMG
                         TotalLogFileSize = (UInt64)fIn.Length;
                         ActualLogFilePosition = (UInt64)fIn.Position;
 
-                        // Reads only while more than one chunk remains beyond the position; the
-                        // last RdSize bytes wait for the file to grow. With RdSize 4096 and 5000
-                        // bytes left, one chunk is read and 904 bytes wait.
-                        if (fIn.Position < (fIn.Length - RdSize))
+                        // Reads up to one chunk while any bytes remain beyond the position; a
+                        // last line with no end-of-line yet waits in TmpLeft.
+                        if (fIn.Position < fIn.Length)
                         {
                             // Read the data using buffers
                             BufferReadBytes = fIn.Read(Buffer, 0, RdSize);
@@ -282,7 +280,7 @@ namespace FrogDMG
                             RdSize = READ_BUFFER_SIZE_BIG;
                         }
 
-                    } while ((fIn.Position < (fIn.Length - RdSize)) && (m_bThreadStopNOW == false));
+                    } while ((fIn.Position < fIn.Length) && (m_bThreadStopNOW == false));
                 }
                 catch (Exception)
                 {
@@ -291,7 +289,7 @@ namespace FrogDMG
                 //find it later!
                 Thread.Sleep(500);
 
-                // Small chunks after each pause so a few freshly written lines can be reached.
+                // Small chunks after each pause, until more than a big chunk is pending.
                 RdSize = READ_BUFFER_SIZE_SMALL;
             }
 

@@ -64,10 +64,11 @@ namespace FrogDMG
 
             RegistryKey key;
             
-            // The last profile path is kept under HKEY_LOCAL_MACHINE. Opening it for read/write
-            // there can need elevated rights and throws otherwise.
-            key = Registry.LocalMachine.CreateSubKey(REGISTRY_ROOT,RegistryKeyPermissionCheck.ReadWriteSubTree);
-            m_sActualProfilePath=(string)key.GetValue(REGISTRY_LASTPROFILEPATH,"");
+            // The last profile path is kept under HKEY_LOCAL_MACHINE. It is only read here, so a
+            // user without the rights to write there can start too; no key means no profile yet.
+            key = Registry.LocalMachine.OpenSubKey(REGISTRY_ROOT);
+            m_sActualProfilePath=(key==null) ? "" : (string)key.GetValue(REGISTRY_LASTPROFILEPATH,"");
+            if (key != null) key.Close();
 
             LoadProfile();
     
@@ -220,9 +221,8 @@ namespace FrogDMG
                     }
                 }
             }
-            // Closes the last span. If no selected id matched a row, dtTo is MinValue and dtFrom
-            // is MaxValue, so this difference is negative.
-            iTotalSeconds+=(int)(dtTo-dtFrom).TotalSeconds;
+            // Closes the last span. If no selected id matched a row, there is no span to add.
+            if (dtTo >= dtFrom) iTotalSeconds+=(int)(dtTo-dtFrom).TotalSeconds;
             aper = (Datasets.Fights.ParticipantsEQRow[])m_dsClosedFights.ParticipantsEQ.Select(strFilter, "ScaledDPS DESC");
 
             // Draw Charts

@@ -39,7 +39,7 @@ namespace FrogDMG
         public int GetHashCode(Object obj)
         {
             // here we use the hashcode of the case-converted(!) object
-            return obj.ToString().ToLower().GetHashCode();
+            return obj.ToString().ToLowerInvariant().GetHashCode();
         }
 	}
 	#endregion

@@ -11,8 +11,8 @@ namespace FrogDMG
     internal class OldContentParser : Form
     {
         /// <summary>
-        /// The reader leaves its last small chunk for the file to grow, so this much left unread
-        /// means it has caught up.
+        /// The reader reads to the end of the log after each pause, so this much left unread, or
+        /// less, means it has caught up.
         /// </summary>
         private const UInt64 CAUGHT_UP_BYTES = 100;
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -40,6 +41,9 @@ namespace FrogDMG.Tests
             m_lpParent.LogFile = WriteLog(NewDir(), SampleLog);
             Assert.True(m_lpParent.StartParse());
             Assert.True(PumpUntil(() => m_lClosed.Count == 2));
+            // Starting again while the reader sleeps between reads leaves it and its fights alone.
+            Assert.True(m_lpParent.StartParse());
+            Assert.Equal(2U, m_lpParent.TotalParsedEncounters);
             m_lpParent.StopParse();
 
             EQEncounter geGnoll = m_lClosed[0], geWolf = m_lClosed[1];
@@ -103,6 +107,10 @@ namespace FrogDMG.Tests
                 Line(6, "You slash a gnoll for 5 points of damage."), Line(9, "You slash a gnoll for 5 points of damage."),
                 Line(24, "Soandso tells the group, 'still in range'"));
             Assert.Empty(m_lClosed);
+            UInt32 nSeconds = 0;
+            string sNames;
+            m_eqlp.GetCurrentEncounterParticipants(out sNames, ref nSeconds, new Hashtable());
+            Assert.Equal(9U, nSeconds);
 
             // A hit more than 15 s after the last one closes the fight and starts a new one.
             Parse(Line(25, "You slash a gnoll for 7 points of damage."), Line(30, "You slash a gnoll for 7 points of damage."));
@@ -114,6 +122,9 @@ namespace FrogDMG.Tests
             Parse(Line(46, "Soandso tells the group, 'done'"));
             Assert.Equal(2, m_lClosed.Count);
             Assert.Equal((UInt64)14, m_lClosed[1].TotalDamageReceived);
+            // With no fight open, the last fight time is kept.
+            m_eqlp.GetCurrentEncounterParticipants(out sNames, ref nSeconds, new Hashtable());
+            Assert.Equal(new object[] { null, 9U }, new object[] { sNames, nSeconds });
         }
 
         [Fact]
@@ -126,6 +137,20 @@ namespace FrogDMG.Tests
             EQFighter eqf = Fighter(Assert.Single(m_lClosed), "Frogger");
             Assert.Equal(new[] { 25UL, 5UL }, new[] { (UInt64)eqf.DamageGivenByType["SLASH"], (UInt64)eqf.DamageGivenByType["KICK"] });
             Assert.Equal((UInt64)30, eqf.DamageGiven);
+            // A fighter with no hits yet has nothing to clear.
+            new EQFighter().ClearHitStats();
+        }
+
+        [Fact]
+        public void MergingAFight_AddsEachParticipantsDamageGivenAndReceived()
+        {
+            Parse(Line(0, "You slash a gnoll for 10 points of damage."), Line(2, "A gnoll hits YOU for 5 points of damage."),
+                Line(31, "You slash a gnoll for 7 points of damage."), Line(33, "A gnoll hits YOU for 4 points of damage."),
+                Line(60, "Soandso tells the group, 'done'"));
+
+            m_lClosed[0].MergeEncounter(m_lClosed[1]);
+            EQFighter eqf = Fighter(m_lClosed[0], "Frogger");
+            Assert.Equal(new[] { 17UL, 9UL }, new[] { eqf.DamageGiven, eqf.DamageReceived });
         }
 
         [Fact]

@@ -49,15 +49,25 @@ namespace FrogDMG.Tests
         public void Program_Start_OpensTheMainWindow()
         {
             ForgetLastProfile();
-            ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + new Uri(typeof(MainForm).Assembly.CodeBase).LocalPath + "\"");
-            psi.UseShellExecute = false;
-            psi.RedirectStandardError = true;
+            // Root may write anywhere, so a file where the key's folder would go stands for a
+            // machine-wide key that a user without administrative rights cannot create.
+            string sNoRightsRegistry = NewDir();
+            Directory.CreateDirectory(Path.Combine(sNoRightsRegistry, "LocalMachine", "software"));
+            File.WriteAllText(Path.Combine(sNoRightsRegistry, "LocalMachine", "software", "cyvadex"), "");
 
-            using (Process p = Process.Start(psi))
+            foreach (string sRegistry in new[] { null, sNoRightsRegistry })
             {
-                bool bExited = p.WaitForExit(8000);
-                if (!bExited) p.Kill();
-                Assert.False(bExited, p.StandardError.ReadToEnd());
+                ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + new Uri(typeof(MainForm).Assembly.CodeBase).LocalPath + "\"");
+                psi.UseShellExecute = false;
+                psi.RedirectStandardError = true;
+                if (sRegistry != null) psi.EnvironmentVariables["MONO_REGISTRY_PATH"] = sRegistry;
+
+                using (Process p = Process.Start(psi))
+                {
+                    bool bExited = p.WaitForExit(8000);
+                    if (!bExited) p.Kill();
+                    Assert.False(bExited, p.StandardError.ReadToEnd());
+                }
             }
         }
 

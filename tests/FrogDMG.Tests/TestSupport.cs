@@ -32,8 +32,7 @@ namespace FrogDMG.Tests
 
         /// <summary>
         /// A gnoll fight (0-12 s) and a wolf fight (60-70 s) where Frogger, Soandso and the
-        /// creatures hit each other, then talk that closes both; the last line is long enough that
-        /// the reader, which leaves its last 100 bytes for the file to grow, reads the one before.
+        /// creatures hit each other, then talk that closes both.
         /// </summary>
         public static readonly string SampleLog = string.Concat(
             Line(0, "You slash a gnoll for 12 points of damage."),
