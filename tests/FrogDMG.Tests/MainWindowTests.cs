@@ -138,12 +138,11 @@ namespace FrogDMG.Tests
             string sLog = Path.Combine(sDir, "eqlog_Frogger_testserver.txt");
 
             File.AppendAllText(sLog, Line(200, "You slash an orc pawn for 30 points of damage.") + Line(203, "An orc pawn hits YOU for 8 points of damage.")
-                + Line(206, "You slash an orc pawn for 31 points of damage.") + Line(207, "Soandso tells the group, 'one more line so that the reader gets past its last small chunk'"));
+                + Line(206, "You slash an orc pawn for 31 points of damage."));
             Assert.True(PumpUntil(() => ChartNames(mf, "m_dsCurrentDisplayableEncounter").SequenceEqual(new[] { "Frogger" })));
             Assert.Contains("[an orc pawn]", Get<UltraChart>(mf, "m_uchartCurrentDPS").TitleTop.Text);
 
-            File.AppendAllText(sLog, Line(300, "Soandso tells the group, 'that orc pawn is done, and so is this long enough line'")
-                + Line(301, "Soandso tells the group, 'and one more line so that the reader gets past its last small chunk'"));
+            File.AppendAllText(sLog, Line(300, "Soandso tells the group, 'that orc pawn is done'"));
             Assert.True(PumpUntil(() => Get<Fights>(mf, "m_dsClosedFights").Encounter.Count == 3));
             Assert.StartsWith("an orc pawn", (string)Get<UltraGrid>(mf, "m_ugClosedEncounters").Rows[0].Cells["Name"].Value);
             Discard(mf);
