@@ -72,7 +72,7 @@ namespace FrogDMG
 
             LoadProfile();
     
-            m_timerCurrentFight.Interval = 4000;
+            m_timerCurrentFight.Interval = (int)REFRESH_CURRENT_FIGHTS_EVERY * 1000;
             m_timerCurrentFight.Enabled = true;
             m_timerCurrentFight.Start();
             
@@ -313,7 +313,7 @@ namespace FrogDMG
                 // With more than 10 participants, those under 500 damage are left out to keep the
                 // chart readable. iColumnMe counts only the rows actually added, so it matches the
                 // chart column index.
-                if (ht.Count <= 10 || lDMG >= 500L)
+                if (ht.Count <= 10 || lDMG >= MIN_DAMAGE_FOR_BIG_ENCOUNTERS)
                 {
                     newRow = ds.EncounterParticipants.NewEncounterParticipantsRow();
                     if (de.Key.ToString() == m_txtCharName.Text) iColumnMe = i;
@@ -407,7 +407,7 @@ namespace FrogDMG
 
                     // Skips fights with no damage taken or lasting under 5 seconds, so they never
                     // reach the history.
-                    if (ec.TotalDamageReceived == 0 || (ec.LastHit - ec.FirstHit).TotalSeconds < 5) return;
+                    if (ec.TotalDamageReceived == 0 || (ec.LastHit - ec.FirstHit).TotalSeconds < IGNORE_FIGHTS_SHORTER_THAN) return;
 
                     m_bProfileModified = true;
                     aer = m_dsClosedFights.Encounter.NewEncounterRow();
@@ -617,7 +617,7 @@ namespace FrogDMG
                 iMB /= (1024 * 1024);
                 // Over 100 MB unread, the user may choose a later start offset. Cancel keeps the
                 // full range.
-                if (iMB > 100 && MessageBox.Show("The program is going to parse more than " + iMB + " Megabytes.\nAs this can take some time, maybe you want to adjust the initial position of the parsing?", "Do you want to parse all these data???", MessageBoxButtons.OKCancel, MessageBoxIcon.Question) == DialogResult.OK)
+                if (iMB > ASKFOR_INITIAL_POSITION_ADJUST && MessageBox.Show("The program is going to parse more than " + iMB + " Megabytes.\nAs this can take some time, maybe you want to adjust the initial position of the parsing?", "Do you want to parse all these data???", MessageBoxButtons.OKCancel, MessageBoxIcon.Question) == DialogResult.OK)
                 {
                     SelectInitialReadPosition sirp = new SelectInitialReadPosition((long)TheParser.InitialLogPosition, fs.Length);
                     if (sirp.ShowDialog(this) == DialogResult.OK)
@@ -637,7 +637,7 @@ namespace FrogDMG
 
             // A missing or unset date reads as a year before 2000. In that case only the last 30
             // days before the log's last write are parsed.
-            if (dt.Year < 2000) TheParser.ParseFromDate = File.GetLastWriteTime(TheParser.LogFile).AddDays(-30);
+            if (dt.Year < 2000) TheParser.ParseFromDate = File.GetLastWriteTime(TheParser.LogFile).AddDays(-KEEP_NDAYS_OF_FIGHTS_IN_PROFILE);
             return TheParser.StartParse();
         }
 
@@ -715,7 +715,7 @@ namespace FrogDMG
         private void SaveProfile()
         {
             Datasets.Fights.EncounterRow[] aer=null;
-            DateTime dtMaxAge = DateTime.Now.AddDays(-30);
+            DateTime dtMaxAge = DateTime.Now.AddDays(-KEEP_NDAYS_OF_FIGHTS_IN_PROFILE);
             Datasets.Fights dsFights = new FrogDMG.Datasets.Fights();
             ulong iStartingLogPosition;
 
