@@ -3,8 +3,7 @@ using System;
 namespace FrogDMG
 {
     /// <summary>
-    /// Base for one participant in a fight; damage totals are unsigned and only grow by addition in
-    /// the shown code.
+    /// Base for one participant in a fight; damage totals are unsigned and only grow by addition.
     /// </summary>
     public abstract class GenericFighter
     {
