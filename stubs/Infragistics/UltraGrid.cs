@@ -109,8 +109,6 @@ namespace Infragistics.Win.UltraWinGrid
                 base.OnMouseDown(e);
                 return;
             }
-            // The clicked row becomes current; a relation link makes its own row current before it is followed.
-            CurrentRowIndex = iRow;
             if ((ModifierKeys & Keys.Control) != 0)
             {
                 if (IsSelected(iRow)) UnSelect(iRow);
@@ -119,6 +117,8 @@ namespace Infragistics.Win.UltraWinGrid
             }
             else
             {
+                // A Ctrl-click leaves the current row where it is: moving it after going back clears the selection.
+                CurrentRowIndex = iRow;
                 // Shift keeps the last clicked row as the other end of the range.
                 if ((ModifierKeys & Keys.Shift) == 0 || m_iLastClickedRow < 0) m_iLastClickedRow = iRow;
                 ResetSelection();
